@@ -59,7 +59,7 @@ public class WaveChange : MonoBehaviour
         GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, transparent);
         GetComponent<AudioSource>().Play();
         yield return new WaitForSeconds(0.5f);
-        // Snapping to exactly 0 or 1 lets the equality checks in FixedUpdate allow the next
+        // Snapping to exactly 0 or 1 lets the equality checks in Update allow the next
         // switch.
         transparent = final;
         GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, transparent);
@@ -93,7 +93,7 @@ public class WaveChange : MonoBehaviour
         hold = true;
     }
 
-    private void FixedUpdate()
+    private void Update()
     {
         if (StartScreen)
         {

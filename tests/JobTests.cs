@@ -107,7 +107,7 @@ public class JobTests
         move.level = level;
         move.goToPos = new Vector3(10, 5.5f, 0);
         Box("TowerEnd", "TowerEnd", 0.5f, 0.5f, true);
-        Run(1);
+        Run(2);
         return move;
     }
 
@@ -314,7 +314,11 @@ public class JobTests
         var lit = new GameObject("LightWall") { tag = "LightWall" };
         Run(1);
         Assert.False(lit.activeSelf);
-        PressQ();
+        // Released in a frame too short for a fixed step.
+        Input.buttons.Add("Q");
+        PlayerLoop.Step(0.005f);
+        Input.buttons.Clear();
+        PlayerLoop.Step(0.005f);
         Assert.True(wave.changing);
         Assert.False(wave.day);
         Assert.True(lit.activeSelf && dark.activeSelf);

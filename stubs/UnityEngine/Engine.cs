@@ -51,7 +51,10 @@ namespace UnityEngine
         internal static readonly List<GameObject> all = new List<GameObject>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();
-        static double clock;
+        // Unity's default fixed timestep: FixedUpdate and physics run as often as it fits in the time
+        // passed, so some frames have none.
+        const double FixedStep = 0.02;
+        static double clock, fixedClock;
         static int frame;
 
         public static IEnumerable<GameObject> objects => all;
@@ -65,8 +68,11 @@ namespace UnityEngine
             frame++;
             foreach (var b in Behaviours())
                 if (!b.started && Live(b)) { b.started = true; Send(b, "Start"); }
-            foreach (var b in Behaviours()) if (b.started && Live(b)) Send(b, "FixedUpdate");
-            Physics(dt);
+            for (; fixedClock + FixedStep <= clock + 1e-6; fixedClock += FixedStep)
+            {
+                foreach (var b in Behaviours()) if (b.started && Live(b)) Send(b, "FixedUpdate");
+                Physics((float)FixedStep);
+            }
             foreach (var b in Behaviours()) if (b.started && Live(b)) Send(b, "Update");
             foreach (var c in coroutines.ToArray())
                 if (c.frame < frame && clock + 1e-6 >= c.until && coroutines.Remove(c)) Resume(c);
@@ -93,7 +99,7 @@ namespace UnityEngine
             Input.axes.Clear();
             Input.buttons.Clear();
             Input.EndFrame();
-            clock = frame = 0;
+            clock = fixedClock = frame = 0;
             Time.time = Time.deltaTime = 0;
             SceneManager.pending = null;
             SceneManager.activeScene = "";
