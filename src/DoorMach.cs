@@ -30,12 +30,12 @@ public class DoorMach : MonoBehaviour
             yield return new WaitForSeconds(0.01f);
             currentRot = currentRot + turnRate;
             
-            // Once the summed steps exceed finalRot in magnitude, the door rotates one final time
-            // by finalRot and stops opening.
+            // Once the summed steps exceed finalRot in magnitude, the door rotates the rest of the
+            // way to finalRot and stops there.
             if (Mathf.Abs(finalRot) - Mathf.Abs(currentRot) < 0)
             {
-                open = false;
-                Door.transform.Rotate(0, 0, finalRot);
+                Door.transform.Rotate(0, 0, finalRot - (currentRot - turnRate));
+                currentRot = finalRot;
             }
             else
             {

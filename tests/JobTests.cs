@@ -130,6 +130,8 @@ public class JobTests
     {
         var player = Level().transform;
         var door = Door(3);
+        var uneven = Door(3);
+        uneven.turnRate = 7;
         Run(1);
         player.position = new Vector3(3, 0.5f, 0);
         Run(1);
@@ -139,6 +141,7 @@ public class JobTests
         Run(30);
         Assert.Equal(90, door.currentRot);
         Assert.Equal(90, Angle(door.Door), 2);
+        Assert.Equal(90, Angle(uneven.Door), 2);
     }
 
     [Fact]
@@ -146,10 +149,11 @@ public class JobTests
     {
         var player = Level().transform;
         var door = Door(3);
+        door.turnRate = 7;
         foreach (var x in new[] { 3f, -3f, 3f })
         {
             player.position = new Vector3(x, 0.5f, 0);
-            Run(2);
+            Run(40);
         }
         Assert.Equal(1.5f, door.transform.localScale.y);
     }
