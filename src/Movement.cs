@@ -154,7 +154,7 @@ public class Movement : MonoBehaviour
             GetComponent<Movement>().enabled = false;
             GetComponent<Rigidbody2D>().gravityScale = 0;
             GetComponent<Rigidbody2D>().velocity = new Vector3(0, 0, 0);
-            ray = new Ray(transform.position, goToPos);
+            ray = new Ray(transform.position, goToPos - transform.position);
             // Tilts the particles by ten degrees per unit of height between the player and
             // goToPos.
             effects.transform.Rotate(0, 0, (goToPos.y - transform.position.y)*10);

@@ -291,7 +291,8 @@ public class JobTests
         Assert.False(move.GetComponent<SpriteRenderer>().enabled);
         Assert.True(move.effects.activeSelf);
         Assert.Equal((5.5 - at.y) * 10, Angle(move.effects), 2);
-        Assert.Equal(10 / Math.Sqrt(130.25) * (10 - at.x) * 1.5, move.effects.GetComponent<ParticleSystem>().velocityOverLifetime.x, 3);
+        float dx = 10 - at.x, dy = 5.5f - at.y;
+        Assert.Equal(dx * dx / Math.Sqrt(dx * dx + dy * dy) * 1.5, move.effects.GetComponent<ParticleSystem>().velocityOverLifetime.x, 3);
         Seconds(1.9f);
         Assert.Equal("", SceneManager.activeScene);
         Seconds(0.2f);
