@@ -21,12 +21,13 @@ public class JobTests
 
     static void Seconds(float seconds) => Run((int)Math.Ceiling(seconds * 60));
 
-    static void PressQ()
+    // Holds Q for one frame and releases it in the next.
+    static void PressQ(float frame = 1 / 60f)
     {
         Input.buttons.Add("Q");
-        Run(1);
+        PlayerLoop.Step(frame);
         Input.buttons.Clear();
-        Run(1);
+        PlayerLoop.Step(frame);
     }
 
     static double Angle(GameObject o) => Math.Atan2(o.transform.rotation.z, o.transform.rotation.w) * 360 / Math.PI;
@@ -320,10 +321,7 @@ public class JobTests
         Run(1);
         Assert.False(lit.activeSelf);
         // Released in a frame too short for a fixed step.
-        Input.buttons.Add("Q");
-        PlayerLoop.Step(0.005f);
-        Input.buttons.Clear();
-        PlayerLoop.Step(0.005f);
+        PressQ(0.005f);
         Assert.True(wave.changing);
         Assert.False(wave.day);
         Assert.True(lit.activeSelf && dark.activeSelf);
