@@ -113,7 +113,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job1_CameraKeepsPlayerYAndFollowsXOnlyRightOfItsStart()
+    public void CameraKeepsPlayerYAndFollowsXOnlyRightOfItsStart()
     {
         var player = Level().transform;
         var camera = GameObject.FindGameObjectWithTag("MainCamera").transform;
@@ -127,7 +127,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job2_FirstTouchShrinksTheTriggerAndTheDoorTurnsToFinalRot()
+    public void FirstTouchShrinksTheTriggerAndTheDoorTurnsToFinalRot()
     {
         var player = Level().transform;
         var door = Door(3);
@@ -160,7 +160,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job3_EnemiesActOnlyInTheirOwnPhaseAndAreSlowedWhileItChanges()
+    public void EnemiesActOnlyInTheirOwnPhaseAndAreSlowedWhileItChanges()
     {
         Level();
         var day = Enemy(10, false, 8, 2);
@@ -195,7 +195,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job4_TouchingAnActiveEnemyKillsAndTheLevelStartRespawnsTwoSecondsLater()
+    public void TouchingAnActiveEnemyKillsAndTheLevelStartRespawnsTwoSecondsLater()
     {
         var move = Level();
         var enemy = Enemy(3, false, 2, 0);
@@ -219,7 +219,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job5_RunFacesThePlayerStepsTheWalkSpritesAndStopsAtOnce()
+    public void RunFacesThePlayerStepsTheWalkSpritesAndStopsAtOnce()
     {
         var move = Level();
         var body = move.GetComponent<Rigidbody2D>();
@@ -243,7 +243,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job6_JumpOnceShowJumpSpritesLandAndHoldAFallNearFallSpd()
+    public void JumpOnceShowJumpSpritesLandAndHoldAFallNearFallSpd()
     {
         var move = Level();
         var body = move.GetComponent<Rigidbody2D>();
@@ -281,7 +281,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job7_TowerEndFreezesAndHidesThePlayerTurnsTheParticlesAndLoadsTheNextLevel()
+    public void TowerEndFreezesAndHidesThePlayerTurnsTheParticlesAndLoadsTheNextLevel()
     {
         var move = ReachTowerEnd(1);
         var body = move.GetComponent<Rigidbody2D>();
@@ -313,7 +313,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job8_ReleasingQFadesToNightAndBackSwitchingTheWalls()
+    public void ReleasingQFadesToNightAndBackSwitchingTheWalls()
     {
         var wave = Light();
         var dark = new GameObject("DarkWall") { tag = "DarkWall" };
@@ -359,7 +359,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job9_StartScreenSwitchesDayAndNightByItself()
+    public void StartScreenSwitchesDayAndNightByItself()
     {
         var wave = Light(startScreen: true);
         Run(1);
@@ -371,7 +371,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job10_StartButtonLoadsLevel1()
+    public void StartButtonLoadsLevel1()
     {
         Light(startScreen: true).levelStart();
         Run(1);
@@ -379,14 +379,14 @@ public class JobTests
     }
 
     [Fact]
-    public void Job11_ExitButtonQuits()
+    public void ExitButtonQuits()
     {
         Light(startScreen: true).Exit();
         Assert.True(Application.quitRequested);
     }
 
     [Fact]
-    public void Job12_MusicObjectSurvivesSceneLoads()
+    public void MusicObjectSurvivesSceneLoads()
     {
         var music = new GameObject("Music");
         music.AddComponent<AudioSource>().Play();
